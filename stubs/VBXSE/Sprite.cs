@@ -11,6 +11,8 @@ namespace VBXSE {
         private float scale;
         private Dictionary<string, Animation> animations = new Dictionary<string, Animation>();
         private Animation animation = null;
+        // Where the animation's first frame stands in frames, and how far it has run from there
+        private int firstFrame = 0;
         private int animationFrame = 0;
         private float milliseconds = 0;
 
@@ -37,7 +39,8 @@ namespace VBXSE {
             animation = animations[name];
             animationFrame = 0;
             milliseconds = 0;
-            frame = Array.IndexOf(frames, animation.firstFrame);
+            firstFrame = Array.IndexOf(frames, animation.firstFrame);
+            frame = firstFrame;
         }
         internal void Update(GameTime gameTime) {
             if (animation == null) return;
@@ -46,7 +49,7 @@ namespace VBXSE {
                 milliseconds -= animation.millisecondsPerFrame;
                 animationFrame = (animationFrame + 1) % animation.frameCount;
             }
-            frame = Array.IndexOf(frames, animation.firstFrame) + animationFrame;
+            frame = firstFrame + animationFrame;
         }
         internal override void Draw(SpriteBatch spriteBatch) {
             spriteBatch.Draw(SpriteEngine.textures[name], position, null, Color.White, 0f, Vector2.Zero, scale, SpriteEffects.None, 0f);

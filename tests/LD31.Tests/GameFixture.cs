@@ -37,7 +37,7 @@ namespace LD31.Tests {
             info.SetValue(null, value);
         }
         public static string State(string field) {
-            return typeof(Main).GetField(field, All).GetValue(null).ToString();
+            return Get<object>(field).ToString();
         }
         public static object Call(string method, params object[] args) {
             MethodInfo info = typeof(Main).GetMethods(All).Single(m => m.Name == method && m.GetParameters().Length == args.Length
