@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.Linq;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
 using VBXSE;
 using Xunit;
@@ -146,6 +148,49 @@ namespace LD31.Tests {
                 fixture.Game.backgroundColor = Color.Black;
                 M.Call("UpdateUI");
             }
+        }
+
+        [Fact]
+        public void TheSidebarShowsTheHeldItemWhatLiesUnderfootTheTurnTheOutlinesAndHunger() {
+            M.Clear();
+            M.Set("hunger", 70.5f);
+            M.Call("SpawnObject", "Berry bush", 6, 6);
+            M.Call("SpawnObject", "Spear", 6, 5);
+            M.Press(Keys.Down);
+            Assert.Equal(("(nothing)", "void"), (M.Get<GText>("gText_holding").text, M.Get<Sprite>("icon_holding").name));
+            Assert.Equal(("Grass", M.TileAt(5, 6).sprite.name), (M.Get<GText>("gText_under").text, M.Get<Sprite>("icon_under").name));
+            Assert.Equal("Turn: " + M.Turn, M.Get<GText>("gText_turn").text);
+            Assert.Equal((false, false), (M.Get<Sprite>("overlay_pickup").enabled, M.Get<Sprite>("overlay_use").enabled));
+            Assert.Equal(1134f, M.Get<Sprite>("ui_hunger").position.X);
+
+            M.Press(Keys.Right);
+            Assert.Equal(("Berry bush", "berrybush"), (M.Get<GText>("gText_under").text, M.Get<Sprite>("icon_under").name));
+            Assert.Equal((false, true), (M.Get<Sprite>("overlay_pickup").enabled, M.Get<Sprite>("overlay_use").enabled));
+
+            M.Press(Keys.Z);
+            M.Press(Keys.Up);
+            Assert.Equal(("Berries", "berries"), (M.Get<GText>("gText_holding").text, M.Get<Sprite>("icon_holding").name));
+            Assert.Equal(("Spear", "spear"), (M.Get<GText>("gText_under").text, M.Get<Sprite>("icon_under").name));
+            Assert.Equal((true, true), (M.Get<Sprite>("overlay_pickup").enabled, M.Get<Sprite>("overlay_use").enabled));
+        }
+
+        [Fact]
+        public void StartLoadsThePickupAndDropSoundsFromContent() {
+            Dictionary<string, SoundEffect> sounds = M.Get<Dictionary<string, SoundEffect>>("sounds");
+            Assert.Equal(new[] { "drop", "pickup" }, sounds.Keys.OrderBy(name => name));
+            Assert.Equal("pickup", sounds["pickup"].Name);
+            Assert.True(sounds["drop"].Duration > System.TimeSpan.Zero);
+        }
+
+        [Fact]
+        public void FTogglesFullscreenWithoutTakingATurn() {
+            M.Clear();
+            bool before = SpriteEngine.graphics.IsFullScreen;
+            int turn = M.Turn;
+            M.Press(Keys.F);
+            Assert.Equal((!before, turn), (SpriteEngine.graphics.IsFullScreen, M.Turn));
+            M.Press(Keys.F);
+            Assert.Equal(before, SpriteEngine.graphics.IsFullScreen);
         }
 
         [Fact]
