@@ -152,26 +152,29 @@ namespace LD31.Tests {
 
         [Fact]
         public void TheSidebarShowsTheHeldItemWhatLiesUnderfootTheTurnTheOutlinesAndHunger() {
+            (string, string) Holding() => (M.Get<GText>("gText_holding").text, M.Get<Sprite>("icon_holding").name);
+            (string, string) Under() => (M.Get<GText>("gText_under").text, M.Get<Sprite>("icon_under").name);
+            (bool, bool) Outlines() => (M.Get<Sprite>("overlay_pickup").enabled, M.Get<Sprite>("overlay_use").enabled);
             M.Clear();
             M.Set("hunger", 70.5f);
             M.Call("SpawnObject", "Berry bush", 6, 6);
             M.Call("SpawnObject", "Spear", 6, 5);
             M.Press(Keys.Down);
-            Assert.Equal(("(nothing)", "void"), (M.Get<GText>("gText_holding").text, M.Get<Sprite>("icon_holding").name));
-            Assert.Equal(("Grass", M.TileAt(5, 6).sprite.name), (M.Get<GText>("gText_under").text, M.Get<Sprite>("icon_under").name));
+            Assert.Equal(("(nothing)", "void"), Holding());
+            Assert.Equal(("Grass", M.TileAt(5, 6).sprite.name), Under());
             Assert.Equal("Turn: " + M.Turn, M.Get<GText>("gText_turn").text);
-            Assert.Equal((false, false), (M.Get<Sprite>("overlay_pickup").enabled, M.Get<Sprite>("overlay_use").enabled));
+            Assert.Equal((false, false), Outlines());
             Assert.Equal(1134f, M.Get<Sprite>("ui_hunger").position.X);
 
             M.Press(Keys.Right);
-            Assert.Equal(("Berry bush", "berrybush"), (M.Get<GText>("gText_under").text, M.Get<Sprite>("icon_under").name));
-            Assert.Equal((false, true), (M.Get<Sprite>("overlay_pickup").enabled, M.Get<Sprite>("overlay_use").enabled));
+            Assert.Equal(("Berry bush", "berrybush"), Under());
+            Assert.Equal((false, true), Outlines());
 
             M.Press(Keys.Z);
             M.Press(Keys.Up);
-            Assert.Equal(("Berries", "berries"), (M.Get<GText>("gText_holding").text, M.Get<Sprite>("icon_holding").name));
-            Assert.Equal(("Spear", "spear"), (M.Get<GText>("gText_under").text, M.Get<Sprite>("icon_under").name));
-            Assert.Equal((true, true), (M.Get<Sprite>("overlay_pickup").enabled, M.Get<Sprite>("overlay_use").enabled));
+            Assert.Equal(("Berries", "berries"), Holding());
+            Assert.Equal(("Spear", "spear"), Under());
+            Assert.Equal((true, true), Outlines());
         }
 
         [Fact]
