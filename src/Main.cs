@@ -1867,6 +1867,7 @@ namespace LD31 {
                         break;
                 }
             }
+            sr.Close();
         }
         #endregion
         #region Support Functions

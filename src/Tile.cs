@@ -41,6 +41,7 @@ namespace LD31
                 {
                     combinationScripts.Add(s.Key, s.Value);
                 }
+                updateScript = baseTile.updateScript;
                 foreach (KeyValuePair<string, Script> s in baseTile.namedScripts)
                 {
                     namedScripts.Add(s.Key, s.Value);
