@@ -776,12 +776,12 @@ namespace LD31 {
             icon_holding.depth = -210;
             // Give a nice icon for the name of the darn tile/object. Bwhaha. 76% of the amount of lines of code is not the game...
             string iconName = "void";
-            Object ondt = objects[player.x, player.y];
-            if (ondt != null) { 
+            Object objectUnder = objects[player.x, player.y];
+            if (objectUnder != null) { 
                 // Shows the object's actual sprite texture, which may be one of several possible
                 // sprites.
-                iconName = ondt.sprite.name;
-                gText_under.text = ondt.name;
+                iconName = objectUnder.sprite.name;
+                gText_under.text = objectUnder.name;
             } else {
                 // With no object on the cell, the tile is shown, and every cell has one.
                 Tile tile = tiles[player.x, player.y];
@@ -1385,12 +1385,12 @@ namespace LD31 {
                     if (info.Name.EndsWith(".dat")) {
                         StreamReader sr = new StreamReader(info.FullName);
                         // Load the base
-                        TileOrObject loadedScript = null;
+                        TileOrObject loadedTileOrObject = null;
                         if (mode == 0) {
-                            loadedScript = new Tile();
+                            loadedTileOrObject = new Tile();
                         }
                         if (mode == 1) {
-                            loadedScript = new Object();
+                            loadedTileOrObject = new Object();
                         }
                         // Load the specific shits
                         Script script = null;
@@ -1438,12 +1438,12 @@ namespace LD31 {
                                                 loadMode = ScriptLoadMode.None;
                                                 break;
                                             case "name":
-                                                loadedScript.name = RBQ(inputline);
+                                                loadedTileOrObject.name = RBQ(inputline);
                                                 break;
                                             case "sprite":
                                                 // A "{" value makes RBQM read more lines from the
                                                 // file itself, up to the "}" line.
-                                                loadedScript.possibleSprites = RBQM(inputline, sr);
+                                                loadedTileOrObject.possibleSprites = RBQM(inputline, sr);
                                                 break;
                                         }
                                         break;
@@ -1453,7 +1453,7 @@ namespace LD31 {
                                                 loadMode = ScriptLoadMode.None;
                                                 break;
                                             default:
-                                                loadedScript.AddProperty(f);
+                                                loadedTileOrObject.AddProperty(f);
                                                 break;
                                         }
                                         break;
@@ -1477,22 +1477,22 @@ namespace LD31 {
                                                 // Dictionary.Add throws on a duplicate key, so one
                                                 // file cannot hold two combinations for the same
                                                 // target.
-                                                loadedScript.combinationScripts.Add(script.target, script);
+                                                loadedTileOrObject.combinationScripts.Add(script.target, script);
                                                 script = null;
                                                 loadMode = ScriptLoadMode.None;
                                                 break;
                                             case "[/namedscript]":
-                                                loadedScript.namedScripts.Add(script.name, script);
+                                                loadedTileOrObject.namedScripts.Add(script.name, script);
                                                 script = null;
                                                 loadMode = ScriptLoadMode.None;
                                                 break;
                                             case "[/update]":
-                                                loadedScript.updateScript = script;
+                                                loadedTileOrObject.updateScript = script;
                                                 script = null;
                                                 loadMode = ScriptLoadMode.None;
                                                 break;
                                             case "[/use]":
-                                                loadedScript.useScript = script;
+                                                loadedTileOrObject.useScript = script;
                                                 script = null;
                                                 loadMode = ScriptLoadMode.None;
                                                 break;
@@ -1510,9 +1510,9 @@ namespace LD31 {
                         if (mode == 0) {
                             // Every file needs a unique name. A duplicate name, or a missing one,
                             // makes Add throw.
-                            Tile.baseTiles.Add(loadedScript.name, (Tile)loadedScript);
+                            Tile.baseTiles.Add(loadedTileOrObject.name, (Tile)loadedTileOrObject);
                         } else if (mode == 1) {
-                            Object.baseObjects.Add(loadedScript.name, (Object)loadedScript);
+                            Object.baseObjects.Add(loadedTileOrObject.name, (Object)loadedTileOrObject);
                         }
                     }
                 }
@@ -1694,15 +1694,15 @@ namespace LD31 {
                                                     // centre and the four diagonals are skipped. A cell
                                                     // touching the outlined type only at a corner keeps
                                                     // its tile.
-                                                    bool noFakeTiny = false; // Stops this from being a diagonal check
+                                                    bool orthogonal = false; // Stops this from being a diagonal check
                                                     if (relativeY == 0) {
                                                         if (relativeX != 0) {
-                                                            noFakeTiny = true;
+                                                            orthogonal = true;
                                                         }
                                                     } else {
-                                                        if (relativeX == 0) noFakeTiny = true;
+                                                        if (relativeX == 0) orthogonal = true;
                                                     }
-                                                    if (noFakeTiny) {
+                                                    if (orthogonal) {
                                                         // Check if the tiles around are of the same type as the one we are checking
                                                         int newx = x + relativeX;
                                                         int newy = y + relativeY;
