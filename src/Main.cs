@@ -629,8 +629,7 @@ namespace LD31 {
         /// <param name="spriteName">The name of the sprite (end with .png).</param>
         /// <returns></returns>
         public static Sprite CreateSprite(string spriteName) {
-            Sprite sprite = SpriteEngine.CreateSprite(spriteName);
-            return sprite;
+            return SpriteEngine.CreateSprite(spriteName);
         }
         /// <summary>
         /// Creates an AnimatedSprite.
@@ -1354,7 +1353,7 @@ namespace LD31 {
                 else result = float.Parse(source);
                    // Whole number, that's it, or just a number
                 return result;
-            } catch (Exception e) {
+            } catch (Exception) {
                 // Any text that cannot be parsed reads as 0. In a "random" branch, 0 means almost
                 // every roll takes the branch.
                 return 0.0f;
